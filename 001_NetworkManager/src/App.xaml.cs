@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Reflection;
+using System.IO;
+using Logger;
+using Microsoft.Shell;
+
+namespace NetworkManager
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : ISingleInstanceApp
+    {
+        private const string Unique = "TallaRo";
+
+
+        public static readonly CLogger SlaLog = new CLogger();
+        public static readonly string Logpath = Environment.ExpandEnvironmentVariables("%ProgramData%\\Lanritia\\TallaRo\\");
+        public const string Logfilename = "SLALog.log";
+        public static String Backgroundpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+
+        public static String Background;
+        public static NetMonData Mydata;
+
+        public static RootViewModel Rvm;
+        public static SplashScreen Mysplash;
+
+        public static Garralor.Localization.ILocalization Languages;
+
+        public App() {
+
+            if (File.Exists(Backgroundpath.Substring(0, (Backgroundpath.LastIndexOf("\\", System.StringComparison.Ordinal))) + "\\background.png"))
+            {
+                Background = (Backgroundpath.Substring(0, (Backgroundpath.LastIndexOf("\\", System.StringComparison.Ordinal)))) + "\\background.png";
+            }
+            else
+            {
+                Background = null;
+            }
+
+
+            Mysplash = new SplashScreen("Resources\\Cloud Checkmark Blue (White BG).png");
+            Mysplash.Show(false);
+
+
+            if (!System.IO.Directory.Exists(Logpath))
+            {
+                System.IO.Directory.CreateDirectory(Logpath);
+            }
+
+            SlaLog.Initialize(Logpath, Logfilename, 5);
+
+            Mydata = NetMonStorage.LoadNetMonData();
+
+            Languages = new Garralor.Localization.Localization();
+            Languages.PopulateLanguageData(Assembly.GetExecutingAssembly().GetManifestResourceStream("NetworkManager.Languages.xml"));
+            Rvm = new RootViewModel();
+        }
+
+        public bool SignalExternalCommandLineArgs(IList<string> args)
+        {
+            Current.MainWindow.WindowState = WindowState.Normal;
+            return true;
+        }
+
+        [STAThread]
+        public static void Main()
+        {
+            if (SingleInstance<App>.InitializeAsFirstInstance(Unique))
+            {
+                try
+                {
+                    var thexepath = Assembly.GetExecutingAssembly().Location;
+
+                    int intResult = 0;
+
+                    string myInstantPlusDir = thexepath.Substring(0, thexepath.LastIndexOf("\\")) + "\\TallaRo.xml";
+
+                    intResult = com.softwarekey.ClientLib.InstantPLUS.Ip2LibManaged.CallInstantPLUS(0, "YOUR_INSTANTPLUS_ENVELOPE_KEY", myInstantPlusDir);
+
+                    if (30946 != intResult)
+                    {
+                        Application.Current.Shutdown();
+                    }
+                    else
+                    {
+                        App app = new App();
+                        app.InitializeComponent();
+                        NetworkManager.App.SlaLog.WriteLog("Lanritia ICM Started", CLogger.LogSeverity.Information);
+                        app.Run();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+
+                NetworkManager.App.SlaLog.WriteLog("Lanritia ICM Closed", CLogger.LogSeverity.Information);
+                NetworkManager.App.SlaLog.Terminate();
+
+                SingleInstance<App>.Cleanup();
+            }
+        }
+    }
+}

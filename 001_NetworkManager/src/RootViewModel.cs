@@ -1,0 +1,681 @@
+/*
+ * Runs three background workers on a repeating dispatcher timer and turns their results into
+ * public status fields that the main window's views read back. The local worker finds the active
+ * interface, checks its address and gateway, and clears the shared hop list when either check
+ * fails. The trace worker routes to three sites, keeps only the hops all three share, and decides
+ * whether the provider's path changed. The failover worker compares the external address, or else
+ * the provider gateway shown in the route view, with configured values. Completion handlers run on
+ * the UI dispatcher to refresh views and write log entries, and a timer tick restarts only idle
+ * workers, so runs of one worker never overlap.
+ */
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Net;
+using System.Net.NetworkInformation;
+using System.Text;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using Garralor.Network;
+
+namespace NetworkManager
+{
+    public sealed class RootViewModel : IDisposable
+    {
+        #region Fields
+        /// <summary>
+        /// Monitored hosts built from App.Mydata.Targets; each is started when added and stopped
+        /// before it is removed.
+        /// </summary>
+        private readonly ObservableCollection<HostViewModel> _hosts = new ObservableCollection<HostViewModel>();
+        /// <summary>
+        /// Fires every App.Mydata.Interval seconds to relaunch whichever workers are idle.
+        /// </summary>
+        private readonly DispatcherTimer _sitecheck;
+        /// <summary>
+        /// Interface picked by the local worker on each run; CheckIp and CheckGateway query it, so
+        /// they rely on that worker having set it first in the same run.
+        /// </summary>
+        private NetworkInterface _ni;
+        /// <summary>
+        /// Fixed text whose ASCII bytes become trtbyte, the payload sent with every trace route.
+        /// </summary>
+        private static string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+        public bool Localstatus;
+        public bool Gtwstatus;
+        public bool Arpwarning;
+        public bool Ipisvalid;
+        public bool Iscablein;
+        public string ExtIp;
+        public string Localip;
+        public string Localgw;
+        public string Localsm;
+        /// <summary>
+        /// ISPGateway and LastCommonHop keep their values between runs so the next trace can be
+        /// compared against them to detect a change.
+        /// </summary>
+        public string ISPGateway;
+        public string LastCommonHop;
+        public List<IPAddress> Localdns;
+        public List<String> IspHops;
+        public bool ISPChanged;
+        /// <summary>
+        /// Hops of the latest trace to each site; the trace worker appends to them and its
+        /// completion handler clears them, so each run starts from empty lists.
+        /// </summary>
+        private List<TraceData> site1 = new List<TraceData>();
+        private List<TraceData> site2 = new List<TraceData>();
+        private List<TraceData> site3 = new List<TraceData>();
+        private readonly BackgroundWorker _bw1;
+        private readonly BackgroundWorker _bwFailover;
+        private readonly BackgroundWorker _bwLocal;
+        /// <summary>
+        /// Encoded once per instance from data and reused for all three traces.
+        /// </summary>
+        private byte[] trtbyte = Encoding.ASCII.GetBytes(data);
+        #endregion Fields
+
+        #region Constructor
+
+        public RootViewModel()
+        {
+            // A missing language falls back to "en" and is written back into the shared settings
+            // before the language is applied.
+            if (string.IsNullOrEmpty(App.Mydata.Language))
+            {
+                App.Mydata.Language = "en";
+            }
+            App.Languages.SetLanguage(App.Mydata.Language);
+
+            // Hosts load first, so their own checks start alongside the workers.
+            LoadInetHosts();
+            _bwLocal = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
+            _bwLocal.DoWork += bwLocal_DoWork;
+            _bwLocal.RunWorkerCompleted += bwLocal_RunWorkerCompleted;
+            // Each worker is launched once right away so status appears without waiting a full
+            // timer interval.
+            _bwLocal.RunWorkerAsync();
+            _bw1 = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
+            _bw1.DoWork += bw1_DoWork;
+            _bw1.RunWorkerCompleted += bw1_RunWorkerCompleted;
+            _bw1.RunWorkerAsync();
+            _bwFailover = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
+            _bwFailover.DoWork += bwFailover_DoWork;
+            _bwFailover.RunWorkerCompleted += bwFailover_RunWorkerCompleted;
+            _bwFailover.RunWorkerAsync();
+            // TimeSpan(days, hours, minutes, seconds) reads the configured interval as seconds,
+            // e.g. 30 gives a tick every 30 s.
+            _sitecheck = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, App.Mydata.Interval) };
+            _sitecheck.Tick += sitecheck_Tick;
+            _sitecheck.Start();
+        }
+
+        #endregion Constructor
+
+        #region Public Methods
+
+        public HostViewModel FindHostByName(string name)
+        {
+            // Matches on Description rather than Host and returns the first match, or null when
+            // none matches.
+            return _hosts.Cast<HostViewModel>().FirstOrDefault(si => si.Description == name);
+        }
+
+        public void RemoveHost(HostViewModel si)
+        {
+            // Stops the host before dropping it from the collection; a null argument does nothing.
+            si?.Stop();
+            if (si != null) _hosts.Remove(si);
+        }
+
+        #endregion Public Methods
+
+        #region Private Methods
+        private void LoadInetHosts()
+        {
+            foreach (var host in App.Mydata.Targets)
+            {
+                var tmp = new HostViewModel
+                {
+                    Host = host.Host,
+                    Description = host.Description,
+                    Sensitivity = host.Sensitivity,
+                    UseHttp = host.UseHttp,
+                    ShowAlert = host.ShowAlert
+                };
+                
+                tmp.SetSensitivity(host.Sensitivity);
+                _hosts.Add(tmp);
+                // Each host begins its own checking as soon as it joins the collection.
+                tmp.Start();
+            }
+        }
+
+        #region External IP worker
+        /// <summary>
+        /// Runs only in failover mode (Failover equal to "1"); in other modes the local worker
+        /// fetches the external address instead. A null or empty reply leaves e.Result unset, which
+        /// the completion handler treats as a failed lookup.
+        /// </summary>
+        private void bwFailover_DoWork(object sender, DoWorkEventArgs e)
+        {
+            if (App.Mydata.Failover != "1") return;
+            string checkval = ExternalIp.RequestExternalIp();
+            if (!string.IsNullOrEmpty(checkval))
+            {
+                ExtIp = checkval;
+                e.Result = ExtIp;
+            }
+        }
+
+        private void bwFailover_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                // The mode is read again on the UI thread, so switching failover off between the
+                // two steps skips the comparison.
+                if (App.Mydata.Failover != "1") return;
+                // Without an external address, failover is judged from the provider indicators in
+                // the route view: Failedover becomes true when none has FailoverGwip as its
+                // address. If that list is missing or empty, Failedover keeps its previous value.
+                if (e.Result is null)
+                {
+                    var mymain = (MainWindow)Application.Current.MainWindow;
+                    if (mymain == null) return;
+                    if (mymain.rtview.spISP?.Items.Count > 0)
+                    {
+
+                        var foundGateway = mymain.rtview.spISP.Items.Cast<IspStatusIndicator>().Count(si => si.IpAddress == App.Mydata.FailoverGwip);
+
+                        App.Mydata.Failedover = foundGateway <= 0;
+                        if (App.Mydata.Failedover)
+                        {
+                            SlaLog.WriteEntry("Failover detected due to change in ISP Gateway.", DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Warning, Logger.CLogger.LogType.File);
+                        }
+                    }
+
+                    return;
+                }
+
+                
+                    App.Mydata.Failedover = (string)e.Result != App.Mydata.FailoverIp;
+                    if (App.Mydata.Failedover)
+                    {
+                        SlaLog.WriteEntry("Failover detected due to change in External IP Address.  IP Detected is " + (string)e.Result, DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Warning, Logger.CLogger.LogType.File);
+                    }
+            }));
+        }
+        #endregion External IP worker
+
+        #region IDisposable members
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        private void Dispose(bool disposing)
+        {
+            // The flag makes repeated calls do nothing.
+            if (!_mDisposed)
+            {
+                // The workers are touched only on an explicit Dispose, not from the finalizer.
+                if (disposing)
+                {
+                    _bw1.CancelAsync();
+                    _bwLocal.CancelAsync();
+                    _bwFailover.CancelAsync();
+                    _bw1.Dispose();
+                    _bwLocal.Dispose();
+                    _bwFailover.Dispose();
+                }
+                NativeMethods.CloseHandle(_mHandle);
+                _mHandle = IntPtr.Zero;
+
+                _mDisposed = true;
+            }
+        }
+
+        // Unmanaged resources would be freed here
+        ~RootViewModel()
+        {
+            Dispose(false);
+        }
+
+        private nint _mHandle;
+        private bool _mDisposed;
+
+        #endregion IDisposable members
+
+        /// <summary>
+        /// Persists the shared App.Mydata settings; it reads no instance state.
+        /// </summary>
+        public static void Save()
+        {
+            NetMonStorage.SaveNetMonData(App.Mydata);
+        }
+
+        #endregion Private Methods
+        /// <summary>
+        /// MAC of the default gateway, refreshed by CheckGateway on each run that finds a gateway.
+        /// </summary>
+        public string Capturedgwmac;
+        private IPAddress getdns1, getdns2, getdns3;
+
+        #region bw1
+        /// <summary>
+        /// Traces run one after another and append to site1 to site3; an exception stops the
+        /// remaining traces but keeps hops already collected, and the DNS lookup, hop comparison
+        /// and change detection still run.
+        /// </summary>
+        private async void bw1_DoWork(object sender, DoWorkEventArgs e)
+        {
+            try
+            {               
+                site1.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", trtbyte)));
+                site2.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", trtbyte)));
+                site3.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", trtbyte)));
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+
+            // The resolved addresses only label the trace log entries written on completion.
+            GetDNS();
+
+            // Shared hops must be computed before GetISPFLHops, which reads IspHops to set
+            // ISPGateway, LastCommonHop and ISPChanged.
+            IspHops = GetIspHops(site1, site2, site3);
+            GetISPFLHops();
+            GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+        }
+        /// <summary>
+        /// Resolves the same three names the worker traces and keeps the first address of each; an
+        /// ArgumentNullException leaves the values from the previous run in place.
+        /// </summary>
+        private void GetDNS()
+        {
+            try
+            {
+                var getdnsbing = NsLookup.DoLookup("www.bing.com");
+                var getdnsapple = NsLookup.DoLookup("www.apple.com");
+                var getdnstwitter = NsLookup.DoLookup("www.twitter.com");
+                getdns1 = getdnsbing.FirstOrDefault();
+                getdns2 = getdnsapple.FirstOrDefault();
+                getdns3 = getdnstwitter.FirstOrDefault();
+            }
+            catch (ArgumentNullException)
+            {
+                return;
+            }
+        }
+        private void bw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                
+                try
+                {                   
+                    if (IspHops != null && IspHops.Count >= 2)
+                    {
+                        if (ISPChanged)
+                        {
+                            var mymain = (MainWindow)Application.Current.MainWindow;
+                            if (mymain == null) return;
+                            mymain.rtview.Dispatcher.Invoke(new Action (() =>
+                            {
+                                mymain.rtview.ReloadIsp();
+                            }));
+                            
+                            mymain.basicview.Dispatcher.Invoke(new Action (() =>
+                            {
+                                mymain.basicview.CheckIsp();
+                                mymain.basicview.CheckInet();
+                            }));
+                            mymain.rtview.Dispatcher.Invoke(new Action(() =>
+                            {
+                                try
+                                {
+                                    // A trace is logged only when its site resolved, since the
+                                    // header shows the resolved address.
+                                    if (getdns1 != null)
+                                    {
+                                        SlaLog.WriteEntry("Trace route to Bing (" + getdns1 + ")\n\n" + site1.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                    }
+
+                                    if (getdns2 != null)
+                                    {
+                                        SlaLog.WriteEntry("Trace route to Apple (" + getdns2 + ")\n\n" + site2.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                    }
+
+                                    if (getdns3 != null)
+                                    {
+                                        SlaLog.WriteEntry("Trace route to Twitter (" + getdns3 + ")\n\n" + site3.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                    }
+                                }
+                                catch (Exception)
+                                {
+                                    // ignored
+                                }
+                            }));
+                        }
+                        else
+                        {
+                            var mymain = (MainWindow)Application.Current.MainWindow;
+                            if (mymain == null) return;
+                            mymain.basicview.Dispatcher.Invoke(new Action(() =>
+                            {
+                                mymain.basicview.CheckIsp();
+                                mymain.basicview.CheckInet();
+                            }));
+                        }
+                    }
+                    else
+                    {
+                        var mymain = (MainWindow) Application.Current.MainWindow;
+                        if (mymain == null) return;
+                        mymain.basicview.Dispatcher.Invoke(new Action(() =>
+                        {
+                            mymain.basicview.CheckIsp();
+                            mymain.basicview.CheckInet();
+                        }));
+                    }
+                }
+                catch (Exception)
+                {
+                    // ignored
+                }
+            }));
+            // Invoke blocks until the UI work finishes, so the lists are cleared only after the
+            // log entries have read them; the next trace run then appends to empty lists.
+            site1.Clear();
+            site2.Clear();
+            site3.Clear();
+            GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+        }
+        #endregion bw1
+
+        #region Local Network
+        private void bwLocal_DoWork(object sender, DoWorkEventArgs e)
+        {
+            // Ethernet maps to NetworkType 0 and Wi-Fi to 1; any other type leaves NetworkType
+            // unchanged, and a null interface skips the mapping while CheckIp and CheckGateway
+            // still run.
+            _ni = Localhost.GetMyInterface();
+            if (_ni != null)
+            {
+                switch (_ni.NetworkInterfaceType)
+                {
+                    case NetworkInterfaceType.Ethernet:
+                        App.Mydata.NetworkType = 0;
+                        break;
+                    case NetworkInterfaceType.Wireless80211:
+                        App.Mydata.NetworkType = 1;
+                        break;
+                }
+            }
+            // CheckIp runs before CheckGateway, and CheckGateway overwrites Localgw again.
+            CheckIp();
+            CheckGateway();
+
+            // Outside failover mode this is the only place ExtIp is refreshed; a failed lookup
+            // keeps the last known address.
+            if (App.Mydata.Failover != "1")
+            {
+                string checkval = ExternalIp.RequestExternalIp();
+                if (!string.IsNullOrEmpty(checkval))
+                {
+                    ExtIp = checkval;
+                }
+            }
+        }
+        private void bwLocal_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            try
+            {
+                Application.Current.Dispatcher.Invoke(new Action(() =>
+                {
+                    var mymain = (MainWindow)Application.Current.MainWindow;
+                    // Clearing IspHops when the local or gateway check fails makes the trace
+                    // completion skip provider-path handling until a new trace fills it again.
+                    if (!Gtwstatus || !Localstatus)
+                    {
+                        IspHops = null;
+                    }
+
+                    // The null check comes after the reset, so IspHops is cleared even without a
+                    // main window.
+                    if (mymain == null) return;
+                    mymain.basicview.CheckLan();
+                    mymain.rtview.CheckLan();
+                }));
+
+                GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
+            }
+            catch (Exception)
+            {
+                // ignored
+            }
+        }
+        /// <summary>
+        /// RunWorkerAsync throws while a worker is busy, so each worker is restarted only when
+        /// idle; a slow worker simply misses ticks.
+        /// </summary>
+        private void sitecheck_Tick(object sender, EventArgs e)
+        {
+            if (!_bwLocal.IsBusy)
+                _bwLocal.RunWorkerAsync();
+            
+            if (!_bw1.IsBusy)
+                _bw1.RunWorkerAsync();
+            
+            if (!_bwFailover.IsBusy)
+                _bwFailover.RunWorkerAsync();
+        }
+        /// <summary>
+        /// Compares the three traces position by position up to the shortest one, skipping index 0,
+        /// and keeps an address only when all three agree there. Example: traces of 8, 6 and 7 hops
+        /// are compared at indices 1 to 5; if indices 1, 2 and 4 agree, those three addresses are
+        /// returned in that order. The extra Int32.MaxValue entry never lowers the minimum.
+        /// </summary>
+        private static List<string> GetIspHops(List<TraceData> site1, List<TraceData> site2, List<TraceData> site3)
+        {
+            var result = new List<string>();
+            try
+            {
+                var smallest = (new int[] { site1.Count, site2.Count, site3.Count, Int32.MaxValue }).Min();
+                for (int i = 1; i < smallest; i++)
+                {
+                    if (site1[i].IPaddress.Equals(site2[i].IPaddress) && site1[i].IPaddress.Equals(site3[i].IPaddress))
+                    {
+                        result.Add(site1[i].IPaddress);
+                    }
+                }
+                return result;
+            }
+            catch (Exception)
+            {
+                // Any exception, such as a null hop address, returns null, which callers treat as
+                // no shared hops.
+                return null;
+            }
+        }
+        private void GetISPFLHops()
+        {
+            // With fewer than two shared hops, ISPChanged is reset while ISPGateway and
+            // LastCommonHop keep their old values.
+            if (IspHops == null)
+            {
+                ISPChanged = false;
+                return;
+            }
+            if (IspHops.Count <= 1)
+            {
+                ISPChanged = false;
+                return;
+            }
+            // The counter starts at 2, so the first shared hop is position 2 when compared with
+            // IspGatewayHop; e.g. IspGatewayHop 3 selects the second shared hop.
+            var i = 2;
+            foreach (var hop in IspHops)
+            {
+                if (i == App.Mydata.IspGatewayHop)
+                {
+                    // The first gateway seen is stored and marked as a change; later runs flag a
+                    // change only when the address differs.
+                    if (ISPGateway == null)
+                    {
+                        ISPGateway = hop;
+                        ISPChanged = true;
+                    }
+                    else
+                    {
+                        if (hop.ToString() != ISPGateway.ToString())
+                        {
+                            ISPGateway = hop;
+                            ISPChanged = true;
+                        }
+                        else
+                        {
+                            ISPChanged = false;
+                        }
+                    }
+                }
+
+                // Position Count + 1 of App.Rvm.IspHops matches the last entry when that list has
+                // this list's length, e.g. 4 hops give position 5, and it is tracked only if it is
+                // not also the gateway position. This check runs after the gateway check, so
+                // ISPChanged ends up holding the result of the last comparison made.
+                if (i == App.Rvm.IspHops.Count + 1 && i != App.Mydata.IspGatewayHop)
+                {
+                    if (LastCommonHop == null)
+                    {
+                        LastCommonHop = hop;
+                        ISPChanged = true;
+                    }
+                    else
+                    {
+                        if (hop.ToString() != LastCommonHop.ToString())
+                        {
+                            LastCommonHop = hop;
+                            ISPChanged = true;
+                        }
+                        else
+                        {
+                            ISPChanged = false;
+                        }
+                    }
+                }
+                i++;
+            }
+        }
+
+        /// <summary>
+        /// Sets Iscablein, Ipisvalid and Localstatus for three cases: network connected, link up
+        /// only, or neither. Localstatus is true only for a valid address that answers a ping. If
+        /// any lookup throws, Localstatus ends false while fields already set keep their new
+        /// values.
+        /// </summary>
+        private void CheckIp()
+        {
+            try
+            {
+                if (Localhost.IsNetworkConnected())
+                {
+                    Iscablein = true;
+                    var ip = Localhost.WhatsMyIp(_ni);
+                    if (ip != null)
+                    {
+                        Localip = ip.ToString();
+                        Localgw = Localhost.WhatsMyGateway(_ni).ToString();
+                        Localsm = Localhost.WhatsMySubnetMask(_ni).ToString();
+                        Localdns = Localhost.WhatsMyDnsServers(_ni);
+                        if (Localhost.IsIpValid(_ni))
+                        {
+                            Ipisvalid = true;
+                            Localstatus = Pinger.PingIp(Localhost.WhatsMyIp(_ni));
+                        }
+                        else
+                        {
+                            Ipisvalid = false;
+                            Localstatus = false;
+                        }
+                    }
+                    else
+                    {
+                        Localstatus = false;
+                    }
+
+                }
+                else if (Localhost.IsMediaConnected(_ni))
+                {
+                    Iscablein = true;
+                    Ipisvalid = false;
+                    Localstatus = false;
+                }
+                else
+                {
+                    Iscablein = false;
+                    Localstatus = false;
+                }
+            }
+            catch (Exception)
+            {
+                Localstatus = false;
+            }
+        }
+        private void CheckGateway()
+        {
+            try
+            {
+                var getgw = Localhost.WhatsMyGateway(_ni);
+                if (getgw != null)
+                {
+                    Gtwstatus = Pinger.PingIp(getgw);
+                    if (!Gtwstatus) Gtwstatus = Pinger.PingHost("1.1.1.1");
+                    Localgw = getgw.ToString();
+                    Capturedgwmac = Localhost.GetDefaultGatewayMac(_ni);
+                }
+                else
+                {
+                    Gtwstatus = false;
+                }
+            }
+            catch (Exception)
+            {
+                Gtwstatus = false;
+            }
+        }
+        #endregion Local Network
+        /// <summary>
+        /// Stops only the timer; workers already running finish and their completion handlers still
+        /// fire.
+        /// </summary>
+        public void Stop()
+        {
+            _sitecheck.Stop();
+        }
+
+        /// <summary>
+        /// Resumes ticks, so the first run after a restart comes one full interval later.
+        /// </summary>
+        public void Restart()
+        {
+            _sitecheck.Start();
+        }
+
+        #region Properties
+        /// <summary>
+        /// Null until the local worker has found an interface.
+        /// </summary>
+        public NetworkInterface networkInterface => _ni;
+
+        public ObservableCollection<HostViewModel> Hosts => _hosts;
+        #endregion Properties
+    }
+}
