@@ -88,7 +88,7 @@ namespace NetworkManager
                     {
                         App app = new App();
                         app.InitializeComponent();
-                        NetworkManager.App.SlaLog.WriteLog("Lanritia ICM Started", CLogger.LogSeverity.Information);
+                        NetworkManager.App.SlaLog.LogInformation("Lanritia ICM Started");
                         app.Run();
                     }
                 }
@@ -96,7 +96,7 @@ namespace NetworkManager
                 {
                 }
 
-                NetworkManager.App.SlaLog.WriteLog("Lanritia ICM Closed", CLogger.LogSeverity.Information);
+                NetworkManager.App.SlaLog.LogInformation("Lanritia ICM Closed");
                 NetworkManager.App.SlaLog.Terminate();
 
                 SingleInstance<App>.Cleanup();

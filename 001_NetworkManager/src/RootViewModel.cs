@@ -193,7 +193,7 @@ namespace NetworkManager
                         App.Mydata.Failedover = foundGateway <= 0;
                         if (App.Mydata.Failedover)
                         {
-                            SlaLog.WriteEntry("Failover detected due to change in ISP Gateway.", DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Warning, Logger.CLogger.LogType.File);
+                            App.SlaLog.LogWarning(0, "Failover detected due to change in ISP Gateway.");
                         }
                     }
 
@@ -204,7 +204,7 @@ namespace NetworkManager
                     App.Mydata.Failedover = (string)e.Result != App.Mydata.FailoverIp;
                     if (App.Mydata.Failedover)
                     {
-                        SlaLog.WriteEntry("Failover detected due to change in External IP Address.  IP Detected is " + (string)e.Result, DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Warning, Logger.CLogger.LogType.File);
+                        App.SlaLog.LogWarning(0, "Failover detected due to change in External IP Address.  IP Detected is " + (string)e.Result);
                     }
             }));
         }
@@ -345,17 +345,17 @@ namespace NetworkManager
                                     // header shows the resolved address.
                                     if (getdns1 != null)
                                     {
-                                        SlaLog.WriteEntry("Trace route to Bing (" + getdns1 + ")\n\n" + site1.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                        App.SlaLog.LogInformation(0, "Trace route to Bing (" + getdns1 + ")\n\n" + site1.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
                                     }
 
                                     if (getdns2 != null)
                                     {
-                                        SlaLog.WriteEntry("Trace route to Apple (" + getdns2 + ")\n\n" + site2.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                        App.SlaLog.LogInformation(0, "Trace route to Apple (" + getdns2 + ")\n\n" + site2.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
                                     }
 
                                     if (getdns3 != null)
                                     {
-                                        SlaLog.WriteEntry("Trace route to Twitter (" + getdns3 + ")\n\n" + site3.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)), DateTime.Now.ToString("g"), 0, Logger.CLogger.LogSeverity.Info, Logger.CLogger.LogType.File);
+                                        App.SlaLog.LogInformation(0, "Trace route to Twitter (" + getdns3 + ")\n\n" + site3.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
                                     }
                                 }
                                 catch (Exception)

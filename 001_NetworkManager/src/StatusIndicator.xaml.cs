@@ -219,7 +219,7 @@ namespace NetworkManager
 
             if (_hvm.DownCount > 0)
             {
-                               SlaLog.WriteEntry(this.Description + " - Number of Times Down: " + _hvm.DownCount + " , Total Time Down: " + string.Format("{0:hh\\:mm\\:ss}", _hvm.TotalTimeDown), DateTime.Now.ToString("g"), 1, Logger.CLogger.LogSeverity.Critical, Logger.CLogger.LogType.FILE);
+                               App.SlaLog.LogError(1, this.Description + " - Number of Times Down: " + _hvm.DownCount + " , Total Time Down: " + string.Format("{0:hh\\:mm\\:ss}", _hvm.TotalTimeDown));
                
             }
         }
