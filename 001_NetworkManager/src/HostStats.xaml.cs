@@ -32,6 +32,7 @@ namespace NetworkManager
         public HostStats(HostViewModel hvm)
         {
             InitializeComponent();
+            UpdateText();
 
             _hvm = hvm;
 
