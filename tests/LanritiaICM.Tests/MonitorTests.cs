@@ -84,13 +84,8 @@ namespace LanritiaICM.Tests
             host.SetSensitivity(1);
             Assert.Null(host.HourlyDownCount);
             var start = DateTime.Now.AddHours(-2);
-            var up = new PingData { AmIUp = true };
-            var down = new PingData();
-            foreach (var (minute, result, time) in new[] { (0, up, 100), (50, down, 0), (70, down, 0), (90, up, 40), (100, down, 0), (115, up, 20), (118, up, 30) })
-            {
-                result.RoundTrip = time;
-                host.Record(result, start.AddMinutes(minute));
-            }
+            foreach (var (minute, time) in new[] { (0, 100), (50, -1), (70, -1), (90, 40), (100, -1), (115, 20), (118, 30) })
+                host.Record(new PingData { AmIUp = time >= 0, RoundTrip = time }, start.AddMinutes(minute));
 
             Assert.Equal(30, host.CurrentResponseTime);
             Assert.Equal(25, host.Average);
