@@ -107,7 +107,7 @@ namespace NetworkManager
         {
             if (_timer == null)
             {
-                _bw = new BackgroundWorker { WorkerSupportsCancellation = true };
+                _bw = new BackgroundWorker();
                 _bw.DoWork += (sender, e) => e.Result = Check();
                 _bw.RunWorkerCompleted += (sender, e) => _timer.Dispatcher.Invoke(new Action(() => Record((PingData)e.Result, DateTime.Now)));
                 _timer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, Interval) };
@@ -128,10 +128,12 @@ namespace NetworkManager
             _timer?.Stop();
         }
 
+        /// <summary>
+        /// Stops checking; a check under way still counts.
+        /// </summary>
         public void Stop()
         {
-            _timer?.Stop();
-            _bw?.CancelAsync();
+            Pause();
         }
 
         /// <summary>
