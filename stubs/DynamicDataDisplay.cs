@@ -1,4 +1,4 @@
-// Stand-in for the DynamicDataDisplay chart library: the plotter and its parts hold what they are given,
+// Stand-in for the DynamicDataDisplay chart library: the plotter holds its children and viewport restrictions,
 // and nothing is drawn.
 using System;
 using System.Collections.Generic;
@@ -59,23 +59,16 @@ namespace Microsoft.Research.DynamicDataDisplay.DataSources
 
     public class EnumerableDataSource<T> : IPointDataSource
     {
-        private readonly IEnumerable<T> _data;
-        private Func<T, double> _xMapping;
-        private Func<T, double> _yMapping;
-
         public EnumerableDataSource(IEnumerable<T> data)
         {
-            _data = data;
         }
 
         public void SetXMapping(Func<T, double> mapping)
         {
-            _xMapping = mapping;
         }
 
         public void SetYMapping(Func<T, double> mapping)
         {
-            _yMapping = mapping;
         }
     }
 }
