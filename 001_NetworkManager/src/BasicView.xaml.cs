@@ -34,6 +34,9 @@ namespace NetworkManager
             var rvm = App.Rvm;
             lbl_LocalIp.Text = App.Languages.CurrentLanguage["IPADDRESS"] + " " + rvm.Localip;
             lbl_Gateway.Text = App.Languages.CurrentLanguage["GATEWAY"] + " " + rvm.Localgw;
+            lbl_SubnetMask.Text = App.Languages.CurrentLanguage["SUBNETMASK"] + " " + rvm.Localsm;
+            lbl_Dns.Text = App.Languages.CurrentLanguage["DNSSERVERS"] + " " + (rvm.Localdns == null ? null : string.Join(", ", rvm.Localdns));
+            lbl_ExtIp.Text = App.Languages.CurrentLanguage["EXTERNALIP"] + " " + rvm.ExtIp;
             lbl_NetworkType.Text = App.Languages.CurrentLanguage[App.Mydata.NetworkType == 1 ? "WIRELESS" : "WIRED"];
             var fault = !rvm.Iscablein ? 0 : !rvm.Ipisvalid ? 1 : !rvm.Gtwstatus ? 2 : !rvm.Localstatus ? 3 : -1;
             if (fault < 0)

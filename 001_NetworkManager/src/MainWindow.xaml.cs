@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
 namespace NetworkManager
@@ -27,6 +29,8 @@ namespace NetworkManager
             InitializeComponent();
             Width = App.Mydata.WindowWidth;
             Height = App.Mydata.WindowHeight;
+            if (App.Background != null)
+                Background = new ImageBrush(new BitmapImage(new Uri(App.Background)));
             MySuspendTimer.Tick += (sender, e) => App.Mydata.SuspendTime = CountDown(MySuspendTimer, App.Mydata.SuspendTime);
             MyHostSuspendTimer.Tick += (sender, e) => App.Mydata.HostSuspendTime = CountDown(MyHostSuspendTimer, App.Mydata.HostSuspendTime);
             foreach (var host in App.Rvm.Hosts)
