@@ -15,16 +15,19 @@ namespace ImportConfig
             if (args.Length == 0)
                 return;
 
-            try
+            if (File.Exists(Path.Combine(path1, "Settings.xml")))
             {
-                File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
-                    "Settings.xml.old"));
-            }
-            catch (Exception)
-            {
-                File.Delete(Path.Combine(path1, "Settings.xml.old"));
-                File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
-                    "Settings.xml.old"));
+                try
+                {
+                    File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
+                        "Settings.xml.old"));
+                }
+                catch (Exception)
+                {
+                    File.Delete(Path.Combine(path1, "Settings.xml.old"));
+                    File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
+                        "Settings.xml.old"));
+                }
             }
 
             File.Copy(args[0], Path.Combine(path1, "Settings.xml"));

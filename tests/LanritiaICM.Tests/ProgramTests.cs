@@ -61,6 +61,11 @@ namespace LanritiaICM.Tests
                 Assert.Equal("imported", File.ReadAllText(settings));
                 Assert.Equal("current", File.ReadAllText(settings + ".old"));
                 Assert.True(Helpers.WaitFor(() => File.Exists(Path.Combine(dir, "started"))));
+
+                File.Delete(settings);
+                Run(dir, "ImportConfig.exe", "\"" + Path.Combine(dir, "imported.xml") + "\"");
+                Assert.Equal("imported", File.ReadAllText(settings));
+                Assert.Equal("current", File.ReadAllText(settings + ".old"));
             }
             finally
             {
