@@ -80,15 +80,18 @@ namespace LanritiaICM.Tests
             var system32 = Path.Combine(windir, "system32");
             Directory.CreateDirectory(system32);
             var calls = Path.Combine(windir, "calls.txt");
-            Helpers.WriteScript(Path.Combine(system32, "icacls.exe"), "echo \"icacls $*\" >> \"" + calls + "\"");
+            Helpers.WriteScript(Path.Combine(system32, "icacls.exe"), "echo \"icacls $*\" >> \"" + calls + "\"; sleep 0.3; echo done >> \"" + calls + "\"");
             Helpers.WriteScript(Path.Combine(system32, "reg.exe"), "echo \"reg $*\" >> \"" + calls + "\"");
             var programData = Helpers.NewFolder();
             var dir = Install("FirstRun.exe");
 
             Run(dir, "FirstRun.exe", windir: windir, programData: programData);
 
-            Assert.True(Helpers.WaitFor(() => File.Exists(calls) && File.ReadAllLines(calls).Length == 4));
+            Assert.True(Helpers.WaitFor(() => File.Exists(calls) && File.ReadAllLines(calls).Length == 7));
             var lines = File.ReadAllLines(calls);
+            // each icacls run ends before the next starts
+            var runs = lines.Where(l => !l.StartsWith("reg ")).ToList();
+            Assert.Equal(new[] { "done", "done", "done" }, new[] { runs[1], runs[3], runs[5] });
             Assert.Equal(3, lines.Count(l => l.StartsWith("icacls " + programData)));
             Assert.Single(lines, l => l.StartsWith("reg ADD ") && l.Contains("/v SchUseStrongCrypto /t REG_DWORD /d 1"));
             Assert.Equal(2, lines.Count(l => l.Contains("/grant Users:(M,W) /T")));
