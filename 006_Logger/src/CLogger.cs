@@ -452,6 +452,8 @@ namespace Logger
                 {
                     m_bLogErrorRecoveryAttemptedOnce = true;
                     RepairFile();
+                    m_swLogFile?.WriteLine(m_sbMsg);
+                    m_swLogFile?.Flush();
                 }
                 else
                     throw;
@@ -515,6 +517,8 @@ namespace Logger
                 {
                     m_bLogErrorRecoveryAttemptedOnce = true;
                     RepairFile();
+                    m_swLogFile?.WriteLine(m_sbMsg);
+                    m_swLogFile?.Flush();
                 }
                 else
                     throw;
@@ -565,6 +569,8 @@ namespace Logger
                 {
                     m_bLogErrorRecoveryAttemptedOnce = true;
                     RepairFile();
+                    m_swLogFile?.WriteLine(m_sbMsg);
+                    m_swLogFile?.Flush();
                 }
                 else
                     throw;
