@@ -92,8 +92,11 @@ namespace NetworkManager
                         app.Run();
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    // The SLA log is open once the settings are loaded.
+                    if (Mydata != null)
+                        NetworkManager.App.SlaLog.LogError("Lanritia ICM Failed: " + ex);
                 }
 
                 NetworkManager.App.SlaLog.LogInformation("Lanritia ICM Closed");

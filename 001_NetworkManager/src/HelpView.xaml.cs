@@ -26,6 +26,7 @@ namespace NetworkManager {
    if (mainWindow == null) 
     return;
    switch (mainWindow.updater.UpdateStepOn) {
+    case wyDay.Controls.UpdateStepOn.Nothing:
     case wyDay.Controls.UpdateStepOn.UpdateAvailable:
      mainWindow.updater.ForceCheckForUpdate();
      break;

@@ -45,6 +45,7 @@ namespace NetworkManager
             _mytimer = new DispatcherTimer {Interval = new TimeSpan(0, 0, 0, _hvm.Interval)};
             _mytimer.Tick += mytimer_Tick;
             _mytimer.Start();
+            Closed += (sender, e) => _mytimer.Stop();
 
             var ds = new EnumerableDataSource<ResponseTimePoint>(_hvm.Rtpc);
             ds.SetXMapping(x => dateAxis.ConvertToDouble(x.Date));
@@ -81,6 +82,9 @@ namespace NetworkManager
                              Opacity = 1
                          };
 
+                // Highlights that ended before the oldest point the chart keeps are dropped.
+                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue)).ToList())
+                    plotter.Children.Remove(old);
                 plotter.Children.Add(vr);
                 plotter.LegendVisible = false;
             }

@@ -4,8 +4,8 @@
  * idle, so runs never overlap. The completion handler colours the display, appends a point to the
  * response-time history, then slides the connect and performance windows and updates the SLA
  * counters. SetInterval must be called before SetSlideInterval, because the window size is derived
- * from the interval. Start only starts the timer, while Stop halts it, requests cancellation and
- * disposes the control.
+ * from the interval. Start runs the first ping and starts the timer, while Stop halts it, requests
+ * cancellation and disposes the control.
  */
 using System;
 using System.Collections;
@@ -60,12 +60,11 @@ namespace NetworkManager
             InitializeComponent();
             _rtCollection = new ResponseTimePointCollection(18);
 
-            // The first ping starts here on a thread-pool thread, before the caller can assign
-            // Host or the intervals; later runs come only from timer ticks.
+            // The first ping starts in Start, once the caller has assigned Host and the intervals;
+            // later runs come only from timer ticks.
             _bw1 = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
             _bw1.DoWork += bw1_DoWork;
             _bw1.RunWorkerCompleted += bw1_RunWorkerCompleted;
-            _bw1.RunWorkerAsync();
             _slaconnect = new Queue();
             _slaperformance = new Queue();
             // The timer has no interval until SetInterval runs.
@@ -144,6 +143,7 @@ namespace NetworkManager
                 if (e.Result != null)
                 {
                     DisplayPingTime(Convert.ToInt32(e.Result));
+                    _slaperformance.Enqueue(Convert.ToInt32(e.Result));
                     _rtCollection.Add(new ResponseTimePoint(Convert.ToInt32(e.Result), DateTime.Now));
                 }
                 else
@@ -430,6 +430,7 @@ namespace NetworkManager
 
         public void Start()
         {
+            _bw1.RunWorkerAsync();
             _mytimer.Start();
         }
 

@@ -226,6 +226,7 @@ namespace NetworkManager
                 // The workers are touched only on an explicit Dispose, not from the finalizer.
                 if (disposing)
                 {
+                    _sitecheck.Stop();
                     _bw1.CancelAsync();
                     _bwLocal.CancelAsync();
                     _bwFailover.CancelAsync();
@@ -272,13 +273,13 @@ namespace NetworkManager
         /// remaining traces but keeps hops already collected, and the DNS lookup, hop comparison
         /// and change detection still run.
         /// </summary>
-        private async void bw1_DoWork(object sender, DoWorkEventArgs e)
+        private void bw1_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {               
-                site1.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", trtbyte)));
-                site2.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", trtbyte)));
-                site3.AddRange(await Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", trtbyte)));
+                site1.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", trtbyte)).Result);
+                site2.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", trtbyte)).Result);
+                site3.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", trtbyte)).Result);
             }
             catch (Exception)
             {
@@ -507,22 +508,25 @@ namespace NetworkManager
         }
         private void GetISPFLHops()
         {
-            // With fewer than two shared hops, ISPChanged is reset while ISPGateway and
+            // The local worker's completion may clear IspHops meanwhile, so this run keeps its own
+            // reference. With fewer than two shared hops, ISPChanged is reset while ISPGateway and
             // LastCommonHop keep their old values.
-            if (IspHops == null)
+            var ispHops = IspHops;
+            if (ispHops == null)
             {
                 ISPChanged = false;
                 return;
             }
-            if (IspHops.Count <= 1)
+            if (ispHops.Count <= 1)
             {
                 ISPChanged = false;
                 return;
             }
+            ISPChanged = false;
             // The counter starts at 2, so the first shared hop is position 2 when compared with
             // IspGatewayHop; e.g. IspGatewayHop 3 selects the second shared hop.
             var i = 2;
-            foreach (var hop in IspHops)
+            foreach (var hop in ispHops)
             {
                 if (i == App.Mydata.IspGatewayHop)
                 {
@@ -547,11 +551,10 @@ namespace NetworkManager
                     }
                 }
 
-                // Position Count + 1 of App.Rvm.IspHops matches the last entry when that list has
-                // this list's length, e.g. 4 hops give position 5, and it is tracked only if it is
-                // not also the gateway position. This check runs after the gateway check, so
-                // ISPChanged ends up holding the result of the last comparison made.
-                if (i == App.Rvm.IspHops.Count + 1 && i != App.Mydata.IspGatewayHop)
+                // Position Count + 1 matches the last entry, e.g. 4 hops give position 5, and it is
+                // tracked only if it is not also the gateway position. ISPChanged ends up true when
+                // either the gateway or the last common hop changed.
+                if (i == ispHops.Count + 1 && i != App.Mydata.IspGatewayHop)
                 {
                     if (LastCommonHop == null)
                     {
@@ -564,10 +567,6 @@ namespace NetworkManager
                         {
                             LastCommonHop = hop;
                             ISPChanged = true;
-                        }
-                        else
-                        {
-                            ISPChanged = false;
                         }
                     }
                 }

@@ -92,6 +92,9 @@ namespace NetworkManager
                     Stroke = _redbrush,
                     Opacity = 1.0
                 };
+                // Highlights that ended before the oldest point the chart keeps are dropped.
+                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue)).ToList())
+                    plotter.Children.Remove(old);
                 plotter.Children.Add(highLightDown);
 
                 plotter.LegendVisible = false;
