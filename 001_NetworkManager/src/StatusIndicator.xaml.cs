@@ -93,7 +93,8 @@ namespace NetworkManager
                     Opacity = 1.0
                 };
                 // Highlights that ended before the oldest point the chart keeps are dropped.
-                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue)).ToList())
+                var oldest = dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue);
+                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < oldest).ToList())
                     plotter.Children.Remove(old);
                 plotter.Children.Add(highLightDown);
 
