@@ -9,35 +9,35 @@ namespace ImportConfig
     {
         private static void Main(string[] args)
         {
-            var path1 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+            var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                 "Lanritia\\LanritiaICM\\");
 
             if (args.Length == 0)
                 return;
 
-            if (File.Exists(Path.Combine(path1, "Settings.xml")))
+            if (File.Exists(Path.Combine(dataFolder, "Settings.xml")))
             {
                 try
                 {
-                    File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
+                    File.Move(Path.Combine(dataFolder, "Settings.xml"), Path.Combine(dataFolder,
                         "Settings.xml.old"));
                 }
                 catch (Exception)
                 {
-                    File.Delete(Path.Combine(path1, "Settings.xml.old"));
-                    File.Move(Path.Combine(path1, "Settings.xml"), Path.Combine(path1,
+                    File.Delete(Path.Combine(dataFolder, "Settings.xml.old"));
+                    File.Move(Path.Combine(dataFolder, "Settings.xml"), Path.Combine(dataFolder,
                         "Settings.xml.old"));
                 }
             }
 
-            File.Copy(args[0], Path.Combine(path1, "Settings.xml"));
+            File.Copy(args[0], Path.Combine(dataFolder, "Settings.xml"));
 
 
-            var path2 = Assembly.GetExecutingAssembly().Location;
+            var currentPath = Assembly.GetExecutingAssembly().Location;
 
-            var etFile = path2.Substring(0, path2.LastIndexOf("\\", StringComparison.Ordinal)) + "\\LanritiaICM.exe";
+            var monitorPath = currentPath.Substring(0, currentPath.LastIndexOf("\\", StringComparison.Ordinal)) + "\\LanritiaICM.exe";
 
-            new Process {StartInfo = {FileName = etFile}}.Start();
+            new Process {StartInfo = {FileName = monitorPath}}.Start();
         }
     }
 }

@@ -11,7 +11,7 @@ namespace RestartApp
             var currentPath = Assembly.GetExecutingAssembly().Location;
             
             //Path where all icm are, only change to LanritiaICM.exe
-            // Get's the file path and replaces the filename with LanritiaICM.exe. THis is universal for which ICM is being replaced.
+            // Gets the file path and replaces the filename with LanritiaICM.exe. This is universal for which ICM is being replaced.
             string updatedPath = currentPath.Substring(0, currentPath.LastIndexOf(@"\", System.StringComparison.Ordinal)) + @"\LanritiaICM.exe";
             new Process { StartInfo = { FileName = updatedPath } }.Start();
         }
