@@ -6,8 +6,8 @@ using System.Xml.Linq;
 namespace Garralor.Localization {
     public abstract class ILocalization {
 
-        protected LanguageTable _cl;
-        protected Dictionary<string,LanguageTable> _lt;
+        protected LanguageTable _currentLanguage;
+        protected Dictionary<string,LanguageTable> _languageTables;
 
         public abstract void PopulateLanguageData(string file);
         public abstract void PopulateLanguageData(Stream file);
@@ -23,7 +23,7 @@ namespace Garralor.Localization {
     public class Localization : ILocalization {
 
         public Localization() {
-            _lt = new Dictionary<string, LanguageTable>();
+            _languageTables = new Dictionary<string, LanguageTable>();
         }
 
         public override void PopulateLanguageData(string file) {
@@ -50,18 +50,18 @@ namespace Garralor.Localization {
                 foreach (XElement Value in XLang.Elements()) {
                     Lang.Add(Value.Name.ToString(), Value.Value);
                 }
-                _lt.Add(Lang.key, Lang);
+                _languageTables.Add(Lang.key, Lang);
             }
         }
 
         public override void SetLanguage(string key) {
-            _cl = _lt[key];
+            _currentLanguage = _languageTables[key];
         }
 
-        public override LanguageTable CurrentLanguage { get { return _cl; } }
+        public override LanguageTable CurrentLanguage { get { return _currentLanguage; } }
 
-        public override IEnumerable<string> LanguageKeys { get { return _lt.Keys; } }
-        public override IEnumerable<LanguageTable> LanguageTables { get { return _lt.Values; } }
+        public override IEnumerable<string> LanguageKeys { get { return _languageTables.Keys; } }
+        public override IEnumerable<LanguageTable> LanguageTables { get { return _languageTables.Values; } }
     }
 
     public class LanguageTable : Dictionary<string,string> {

@@ -423,22 +423,22 @@ namespace Logger
                     break;
             }
 
-            string testType2 = "";
+            string sTestType = "";
 
             switch(testType)
             {
                 case TestType.HTTP:
-                    testType2 = "HTTP";
+                    sTestType = "HTTP";
                     break;
                 case TestType.ICMP:
-                    testType2 = "ICMP";
+                    sTestType = "ICMP";
                     break;
             }
 
             m_sbMsg.Remove(0, m_sbMsg.Length);
 
             m_sbMsg.AppendFormat("{0},{1},{2},{3},{4}", 
-                DateTime.Now.ToString(), sLogType, sType, sMessage, testType2);
+                DateTime.Now.ToString(), sLogType, sType, sMessage, sTestType);
 
             try
             {
