@@ -146,14 +146,14 @@ namespace NetworkManager
 
                     return;
                 case 2:
-                    var atdown = "";
+                    var hostsDown = "";
                     if (Sitesdown.Count == 1)
                     {
-                        atdown = Sitesdown[0];
+                        hostsDown = Sitesdown[0];
                         lbl_sitesdown.Visibility = Visibility.Hidden;
                         img_icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"Failed.png", UriKind.Relative));
-                        lbl_Header.Text = App.Languages.CurrentLanguage["IHOST"] + " " + atdown + " " + App.Languages.CurrentLanguage["NOTRESPOND"];
-                        lbl_description.Text = atdown + " " + App.Languages.CurrentLanguage["NRTROUBLESHOOT"];
+                        lbl_Header.Text = App.Languages.CurrentLanguage["IHOST"] + " " + hostsDown + " " + App.Languages.CurrentLanguage["NOTRESPOND"];
+                        lbl_description.Text = hostsDown + " " + App.Languages.CurrentLanguage["NRTROUBLESHOOT"];
                     }
                     else
                     {
@@ -162,11 +162,11 @@ namespace NetworkManager
                         {
                             if (i < (Sitesdown.Count - 1))
                             {
-                                atdown = atdown + Sitesdown[i] + ", ";
+                                hostsDown = hostsDown + Sitesdown[i] + ", ";
                             }
                             else
                             {
-                                atdown += Sitesdown[i];
+                                hostsDown += Sitesdown[i];
                             }
                         }
                         lbl_sitesdown.Visibility = Visibility.Visible;
@@ -177,7 +177,7 @@ namespace NetworkManager
                         img_icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"Failed.png", UriKind.Relative));
                         lbl_Header.Text = App.Languages.CurrentLanguage["MHDALERTHEAD"];
                         lbl_description.Text = App.Languages.CurrentLanguage["MHDALERTDESC"];
-                        lbl_sitesdown.Text = App.Languages.CurrentLanguage["HOSTDOWNARE"] + " " + atdown;
+                        lbl_sitesdown.Text = App.Languages.CurrentLanguage["HOSTDOWNARE"] + " " + hostsDown;
                     }
                     return;
                 case 3:
@@ -221,15 +221,15 @@ namespace NetworkManager
 
                     return;
                 case 2:
-                    var atdown = "";
+                    var hostsDown = "";
 
                     if (Sitesdown.Count == 1)
                     {
-                        atdown = Sitesdown[0];
+                        hostsDown = Sitesdown[0];
                         lbl_sitesdown.Visibility = Visibility.Hidden;
                         img_icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"Failed.png", UriKind.Relative));
-                        lbl_Header.Text = App.Languages.CurrentLanguage["IHOST"] + " " + atdown + " " + App.Languages.CurrentLanguage["NOTRESPOND"];
-                        lbl_description.Text = atdown + " " + App.Languages.CurrentLanguage["NRTROUBLESHOOT"];
+                        lbl_Header.Text = App.Languages.CurrentLanguage["IHOST"] + " " + hostsDown + " " + App.Languages.CurrentLanguage["NOTRESPOND"];
+                        lbl_description.Text = hostsDown + " " + App.Languages.CurrentLanguage["NRTROUBLESHOOT"];
                     }
                     else
                     {
@@ -238,11 +238,11 @@ namespace NetworkManager
                         {
                             if (i < (Sitesdown.Count - 1))
                             {
-                                atdown = atdown + Sitesdown[i] + ", ";
+                                hostsDown = hostsDown + Sitesdown[i] + ", ";
                             }
                             else
                             {
-                                atdown += Sitesdown[i];
+                                hostsDown += Sitesdown[i];
                             }
                         }
                         lbl_sitesdown.Visibility = Visibility.Visible;
@@ -252,7 +252,7 @@ namespace NetworkManager
                         img_icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"Failed.png", UriKind.Relative));
                         lbl_Header.Text = App.Languages.CurrentLanguage["MHDALERTHEAD"];
                         lbl_description.Text = App.Languages.CurrentLanguage["MHDALERTDESC"];
-                        lbl_sitesdown.Text = App.Languages.CurrentLanguage["HOSTDOWNARE"] + " " + atdown;
+                        lbl_sitesdown.Text = App.Languages.CurrentLanguage["HOSTDOWNARE"] + " " + hostsDown;
                     }
                     return;
                 case 3:

@@ -19,9 +19,9 @@ namespace NetworkManager
         public static readonly CLogger SlaLog = new CLogger();
         public static readonly string Logpath = Environment.ExpandEnvironmentVariables("%ProgramData%\\Lanritia\\TallaRo\\");
         public const string Logfilename = "SLALog.log";
-        public static String Backgroundpath = System.Reflection.Assembly.GetExecutingAssembly().Location;
+        public static string ExePath = Assembly.GetExecutingAssembly().Location;
 
-        public static String Background;
+        public static string Background;
         public static NetMonData Mydata;
 
         public static RootViewModel Rvm;
@@ -31,9 +31,9 @@ namespace NetworkManager
 
         public App() {
 
-            if (File.Exists(Backgroundpath.Substring(0, (Backgroundpath.LastIndexOf("\\", System.StringComparison.Ordinal))) + "\\background.png"))
+            if (File.Exists(ExePath.Substring(0, ExePath.LastIndexOf("\\", StringComparison.Ordinal)) + "\\background.png"))
             {
-                Background = (Backgroundpath.Substring(0, (Backgroundpath.LastIndexOf("\\", System.StringComparison.Ordinal)))) + "\\background.png";
+                Background = ExePath.Substring(0, ExePath.LastIndexOf("\\", StringComparison.Ordinal)) + "\\background.png";
             }
             else
             {
@@ -45,9 +45,9 @@ namespace NetworkManager
             Mysplash.Show(false);
 
 
-            if (!System.IO.Directory.Exists(Logpath))
+            if (!Directory.Exists(Logpath))
             {
-                System.IO.Directory.CreateDirectory(Logpath);
+                Directory.CreateDirectory(Logpath);
             }
 
             SlaLog.Initialize(Logpath, Logfilename, 5);
@@ -88,7 +88,7 @@ namespace NetworkManager
                     {
                         App app = new App();
                         app.InitializeComponent();
-                        NetworkManager.App.SlaLog.LogInformation("Lanritia ICM Started");
+                        SlaLog.LogInformation("Lanritia ICM Started");
                         app.Run();
                     }
                 }
@@ -96,11 +96,11 @@ namespace NetworkManager
                 {
                     // The SLA log is open once the settings are loaded.
                     if (Mydata != null)
-                        NetworkManager.App.SlaLog.LogError("Lanritia ICM Failed: " + ex);
+                        SlaLog.LogError("Lanritia ICM Failed: " + ex);
                 }
 
-                NetworkManager.App.SlaLog.LogInformation("Lanritia ICM Closed");
-                NetworkManager.App.SlaLog.Terminate();
+                SlaLog.LogInformation("Lanritia ICM Closed");
+                SlaLog.Terminate();
 
                 SingleInstance<App>.Cleanup();
             }

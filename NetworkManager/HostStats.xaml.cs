@@ -23,10 +23,10 @@ namespace NetworkManager
         private readonly BrushConverter _brushconv = new BrushConverter();
         private readonly SolidColorBrush _redbrush = new SolidColorBrush(Colors.Red);
 
-        // Used to keep the y-axis from autoscaning
+        // Used to keep the y-axis from autoscaling
         // See the following article for more details:
         // http://microsoftplotterlibrary.codeplex.com/discussions/268216
-        private readonly ViewportAxesRangeRestriction _varrrestr = new ViewportAxesRangeRestriction();
+        private readonly ViewportAxesRangeRestriction _yRangeRestriction = new ViewportAxesRangeRestriction();
         private readonly DisplayRange _yDisplayRange = new DisplayRange(0, 0);
 
         public HostStats(HostViewModel hvm)
@@ -73,10 +73,10 @@ namespace NetworkManager
             else
             {
                 border.Background = (Brush) _brushconv.ConvertFrom("#FFA3222B");
-                var vr = new VerticalRange
+                var highLightDown = new VerticalRange
                          {
                              Value1 = dateAxis.ConvertToDouble(DateTime.Now),
-                             Value2 = dateAxis.ConvertToDouble(DateTime.Now.AddSeconds(new TimeSpan(0, 0, 0, _hvm.Interval).TotalSeconds)),
+                             Value2 = dateAxis.ConvertToDouble(DateTime.Now.AddSeconds(_hvm.Interval)),
                              Fill = _redbrush,
                              Stroke = _redbrush,
                              Opacity = 1
@@ -86,11 +86,11 @@ namespace NetworkManager
                 var oldest = dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue);
                 foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < oldest).ToList())
                     plotter.Children.Remove(old);
-                plotter.Children.Add(vr);
+                plotter.Children.Add(highLightDown);
                 plotter.LegendVisible = false;
             }
 
-            if ((int) _hvm.Average == 0)
+            if (_hvm.Average == 0)
             {
                 lbl_AveragePerf.Text = App.Languages.CurrentLanguage["NOTCALCULATED"];
             }
@@ -101,16 +101,15 @@ namespace NetworkManager
 
             try
             {
-                int? max =
-                    _hvm.Rtpc.Max(y => { return y.ResponseTime; });
+                int? max = _hvm.Rtpc.Max(y => y.ResponseTime);
                 if (max != null)
                 {
-                    double totmax = ((double) max + 50);
+                    double newMax = (double) max + 50;
                     _yDisplayRange.Start = -8;
-                    _yDisplayRange.End = totmax;
-                    _varrrestr.YRange = _yDisplayRange;
+                    _yDisplayRange.End = newMax;
+                    _yRangeRestriction.YRange = _yDisplayRange;
                     plotter.Viewport.Restrictions.Clear();
-                    plotter.Viewport.Restrictions.Add(_varrrestr);
+                    plotter.Viewport.Restrictions.Add(_yRangeRestriction);
                 }
             }
             catch (Exception)
@@ -121,7 +120,7 @@ namespace NetworkManager
             lbl_Test.Text = _hvm.UseHttp ? "www (HTTP)" : "ping (ICMP)";
             lbl_Interval.Text = _hvm.Interval + " " + App.Languages.CurrentLanguage["SECONDS"];
 
-            if ((int) _hvm.Average == 0)
+            if (_hvm.Average == 0)
             {
                 lbl_AveragePerf.Text = App.Languages.CurrentLanguage["NOTCALCULATED"];
             }

@@ -52,7 +52,7 @@ namespace NetworkManager
         private bool _mDisposed;
         private readonly BrushConverter _brushconv = new BrushConverter();
         private readonly ResponseTimePointCollection _rtCollection;
-        private readonly BackgroundWorker _bw1;
+        private readonly BackgroundWorker _bwPing;
 
         public IspStatusIndicator()
         {
@@ -62,9 +62,9 @@ namespace NetworkManager
 
             // The first ping starts in Start, once the caller has assigned Host and the intervals;
             // later runs come only from timer ticks.
-            _bw1 = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
-            _bw1.DoWork += bw1_DoWork;
-            _bw1.RunWorkerCompleted += bw1_RunWorkerCompleted;
+            _bwPing = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
+            _bwPing.DoWork += bwPing_DoWork;
+            _bwPing.RunWorkerCompleted += bwPing_RunWorkerCompleted;
             _slaconnect = new Queue();
             _slaperformance = new Queue();
             // The timer has no interval until SetInterval runs.
@@ -88,7 +88,7 @@ namespace NetworkManager
             if (_mDisposed) return;
             if (disposing)
             {
-                _bw1.Dispose();
+                _bwPing.Dispose();
             }
             NativeMethods.CloseHandle(_mHandle);
             _mHandle = IntPtr.Zero;
@@ -99,7 +99,7 @@ namespace NetworkManager
             Dispose(false);
         }
 
-        private void bw1_DoWork(object sender, DoWorkEventArgs e)
+        private void bwPing_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {
@@ -136,9 +136,9 @@ namespace NetworkManager
         /// Runs after each worker run and hands all control updates to the UI dispatcher; Invoke
         /// blocks until they finish.
         /// </summary>
-        private void bw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void bwPing_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 if (e.Result != null)
                 {
@@ -181,13 +181,12 @@ namespace NetworkManager
                 CheckWindow();
                 GetAvgTime();
                 lblhopnumber.Text = HopNumber.ToString();
-
-            }));
+            });
         }
 
         private void mytimer_Tick(object sender, EventArgs e)
         {
-            if (!_bw1.IsBusy) _bw1.RunWorkerAsync();
+            if (!_bwPing.IsBusy) _bwPing.RunWorkerAsync();
         }
 
         /// <summary>
@@ -225,10 +224,8 @@ namespace NetworkManager
         private static bool IsNumeric(object expression)
         {
             if (expression == null) return false;
-            double retNum;
-            var isNum = Double.TryParse(Convert.ToString(expression, System.Globalization.CultureInfo.InvariantCulture),
-                System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out retNum);
-            return isNum;
+            return Double.TryParse(Convert.ToString(expression, System.Globalization.CultureInfo.InvariantCulture),
+                System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out _);
         }
 
         /// <summary>
@@ -430,7 +427,7 @@ namespace NetworkManager
 
         public void Start()
         {
-            _bw1.RunWorkerAsync();
+            _bwPing.RunWorkerAsync();
             _mytimer.Start();
         }
 
@@ -441,7 +438,7 @@ namespace NetworkManager
         public void Stop()
         {
             _mytimer.Stop();
-            _bw1.CancelAsync();
+            _bwPing.CancelAsync();
             Dispose();
         }
 
@@ -453,8 +450,8 @@ namespace NetworkManager
         {
             try
             {
-                var pingreporting = new PingWindow(Host, Host);
-                pingreporting.Show();
+                var pingWindow = new PingWindow(Host, Host);
+                pingWindow.Show();
             }
             catch (Exception)
             {

@@ -9,12 +9,12 @@ namespace NetworkManager
     {
         private readonly ObservableCollection<Target> _mTargets = new ObservableCollection<Target>();
 
-        public NetMonData(string language, IEnumerable<Target> targets, string autoupdate, string arpprotect, string arpprotectlevel, string arppincode, string gwmacaddy, string reporting, string runstart, string runmin, string showminalert, string hidesettings, string interval, string alerts, string showslalog, string pincode, string primarytype, string failover, string failovertype, string failoverip, string failovergwip, string failoverappenabled, string failbackappenabled, string failoverapppath, string failbackapppath, string toastsuspend, string ispgatewayhop, string height, string width)
+        public NetMonData(string language, IEnumerable<Target> targets, string autoupdate, string arpprotect, string arpprotectlevel, string arppincode, string gwmacaddress, string reporting, string runstart, string runmin, string showminalert, string hidesettings, string interval, string alerts, string showslalog, string pincode, string primarytype, string failover, string failovertype, string failoverip, string failovergwip, string failoverappenabled, string failbackappenabled, string failoverapppath, string failbackapppath, string toastsuspend, string ispgatewayhop, string height, string width)
         {
             Language = !string.IsNullOrEmpty(language) ? language : "en";
             try
             {
-                GetTargets(targets);
+                AddTargets(targets);
             }
             catch (Exception)
             {
@@ -23,7 +23,7 @@ namespace NetworkManager
             ArpProtect = !string.IsNullOrEmpty(arpprotect) ? arpprotect : "0";
             ArpProtectLevel = !string.IsNullOrEmpty(arpprotectlevel) ? arpprotectlevel : "0";
             ArpPinCode = !string.IsNullOrEmpty(arppincode) ? arppincode : "";
-            GwMacAddress = !string.IsNullOrEmpty(gwmacaddy) ? gwmacaddy : "";
+            GwMacAddress = !string.IsNullOrEmpty(gwmacaddress) ? gwmacaddress : "";
             RunAtStart = !string.IsNullOrEmpty(runstart) ? runstart : "1";
             RunMinimized = !string.IsNullOrEmpty(runmin) ? runmin : "1";
             ShowMinAlert = !string.IsNullOrEmpty(showminalert) ? showminalert : "1";
@@ -58,7 +58,7 @@ namespace NetworkManager
             FailbackAppPath = failbackapppath;
         }
 
-        private void GetTargets(IEnumerable<Target> targets)
+        private void AddTargets(IEnumerable<Target> targets)
         {
             foreach (var t in targets)
             {

@@ -41,9 +41,9 @@ namespace NetworkManager
         /// </summary>
         private NetworkInterface _ni;
         /// <summary>
-        /// Fixed text whose ASCII bytes become trtbyte, the payload sent with every trace route.
+        /// Fixed text whose ASCII bytes become _tracePayload, sent with every trace route.
         /// </summary>
-        private static string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+        private static string TraceText = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
         public bool Localstatus;
         public bool Gtwstatus;
         public bool Arpwarning;
@@ -69,13 +69,13 @@ namespace NetworkManager
         private List<TraceData> site1 = new List<TraceData>();
         private List<TraceData> site2 = new List<TraceData>();
         private List<TraceData> site3 = new List<TraceData>();
-        private readonly BackgroundWorker _bw1;
+        private readonly BackgroundWorker _bwTrace;
         private readonly BackgroundWorker _bwFailover;
         private readonly BackgroundWorker _bwLocal;
         /// <summary>
-        /// Encoded once per instance from data and reused for all three traces.
+        /// Encoded once per instance from TraceText and reused for all three traces.
         /// </summary>
-        private byte[] trtbyte = Encoding.ASCII.GetBytes(data);
+        private byte[] _tracePayload = Encoding.ASCII.GetBytes(TraceText);
         #endregion Fields
 
         #region Constructor
@@ -98,10 +98,10 @@ namespace NetworkManager
             // Each worker is launched once right away so status appears without waiting a full
             // timer interval.
             _bwLocal.RunWorkerAsync();
-            _bw1 = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
-            _bw1.DoWork += bw1_DoWork;
-            _bw1.RunWorkerCompleted += bw1_RunWorkerCompleted;
-            _bw1.RunWorkerAsync();
+            _bwTrace = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
+            _bwTrace.DoWork += bwTrace_DoWork;
+            _bwTrace.RunWorkerCompleted += bwTrace_RunWorkerCompleted;
+            _bwTrace.RunWorkerAsync();
             _bwFailover = new BackgroundWorker { WorkerSupportsCancellation = true, WorkerReportsProgress = false };
             _bwFailover.DoWork += bwFailover_DoWork;
             _bwFailover.RunWorkerCompleted += bwFailover_RunWorkerCompleted;
@@ -121,14 +121,14 @@ namespace NetworkManager
         {
             // Matches on Description rather than Host and returns the first match, or null when
             // none matches.
-            return _hosts.Cast<HostViewModel>().FirstOrDefault(si => si.Description == name);
+            return _hosts.FirstOrDefault(host => host.Description == name);
         }
 
-        public void RemoveHost(HostViewModel si)
+        public void RemoveHost(HostViewModel host)
         {
             // Stops the host before dropping it from the collection; a null argument does nothing.
-            si?.Stop();
-            if (si != null) _hosts.Remove(si);
+            host?.Stop();
+            if (host != null) _hosts.Remove(host);
         }
 
         #endregion Public Methods
@@ -136,21 +136,21 @@ namespace NetworkManager
         #region Private Methods
         private void LoadInetHosts()
         {
-            foreach (var host in App.Mydata.Targets)
+            foreach (var target in App.Mydata.Targets)
             {
-                var tmp = new HostViewModel
+                var host = new HostViewModel
                 {
-                    Host = host.Host,
-                    Description = host.Description,
-                    Sensitivity = host.Sensitivity,
-                    UseHttp = host.UseHttp,
-                    ShowAlert = host.ShowAlert
+                    Host = target.Host,
+                    Description = target.Description,
+                    Sensitivity = target.Sensitivity,
+                    UseHttp = target.UseHttp,
+                    ShowAlert = target.ShowAlert
                 };
                 
-                tmp.SetSensitivity(host.Sensitivity);
-                _hosts.Add(tmp);
+                host.SetSensitivity(target.Sensitivity);
+                _hosts.Add(host);
                 // Each host begins its own checking as soon as it joins the collection.
-                tmp.Start();
+                host.Start();
             }
         }
 
@@ -163,10 +163,10 @@ namespace NetworkManager
         private void bwFailover_DoWork(object sender, DoWorkEventArgs e)
         {
             if (App.Mydata.Failover != "1") return;
-            string checkval = ExternalIp.RequestExternalIp();
-            if (!string.IsNullOrEmpty(checkval))
+            string externalIp = ExternalIp.RequestExternalIp();
+            if (!string.IsNullOrEmpty(externalIp))
             {
-                ExtIp = checkval;
+                ExtIp = externalIp;
                 e.Result = ExtIp;
             }
         }
@@ -200,12 +200,11 @@ namespace NetworkManager
                     return;
                 }
 
-                
-                    App.Mydata.Failedover = (string)e.Result != App.Mydata.FailoverIp;
-                    if (App.Mydata.Failedover)
-                    {
-                        App.SlaLog.LogWarning(0, "Failover detected due to change in External IP Address.  IP Detected is " + (string)e.Result);
-                    }
+                App.Mydata.Failedover = (string)e.Result != App.Mydata.FailoverIp;
+                if (App.Mydata.Failedover)
+                {
+                    App.SlaLog.LogWarning(0, "Failover detected due to change in External IP Address.  IP Detected is " + (string)e.Result);
+                }
             }));
         }
         #endregion External IP worker
@@ -227,10 +226,10 @@ namespace NetworkManager
                 if (disposing)
                 {
                     _sitecheck.Stop();
-                    _bw1.CancelAsync();
+                    _bwTrace.CancelAsync();
                     _bwLocal.CancelAsync();
                     _bwFailover.CancelAsync();
-                    _bw1.Dispose();
+                    _bwTrace.Dispose();
                     _bwLocal.Dispose();
                     _bwFailover.Dispose();
                 }
@@ -265,21 +264,21 @@ namespace NetworkManager
         /// MAC of the default gateway, refreshed by CheckGateway on each run that finds a gateway.
         /// </summary>
         public string Capturedgwmac;
-        private IPAddress getdns1, getdns2, getdns3;
+        private IPAddress site1Address, site2Address, site3Address;
 
-        #region bw1
+        #region Trace worker
         /// <summary>
         /// Traces run one after another and append to site1 to site3; an exception stops the
         /// remaining traces but keeps hops already collected, and the DNS lookup, hop comparison
         /// and change detection still run.
         /// </summary>
-        private void bw1_DoWork(object sender, DoWorkEventArgs e)
+        private void bwTrace_DoWork(object sender, DoWorkEventArgs e)
         {
             try
             {               
-                site1.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", trtbyte)).Result);
-                site2.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", trtbyte)).Result);
-                site3.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", trtbyte)).Result);
+                site1.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", _tracePayload)).Result);
+                site2.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", _tracePayload)).Result);
+                site3.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", _tracePayload)).Result);
             }
             catch (Exception)
             {
@@ -303,19 +302,19 @@ namespace NetworkManager
         {
             try
             {
-                var getdnsbing = NsLookup.DoLookup("www.bing.com");
-                var getdnsapple = NsLookup.DoLookup("www.apple.com");
-                var getdnstwitter = NsLookup.DoLookup("www.twitter.com");
-                getdns1 = getdnsbing.FirstOrDefault();
-                getdns2 = getdnsapple.FirstOrDefault();
-                getdns3 = getdnstwitter.FirstOrDefault();
+                var bingAddresses = NsLookup.DoLookup("www.bing.com");
+                var appleAddresses = NsLookup.DoLookup("www.apple.com");
+                var twitterAddresses = NsLookup.DoLookup("www.twitter.com");
+                site1Address = bingAddresses.FirstOrDefault();
+                site2Address = appleAddresses.FirstOrDefault();
+                site3Address = twitterAddresses.FirstOrDefault();
             }
             catch (ArgumentNullException)
             {
                 return;
             }
         }
-        private void bw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void bwTrace_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Application.Current.Dispatcher.Invoke(new Action(() =>
             {
@@ -344,19 +343,19 @@ namespace NetworkManager
                                 {
                                     // A trace is logged only when its site resolved, since the
                                     // header shows the resolved address.
-                                    if (getdns1 != null)
+                                    if (site1Address != null)
                                     {
-                                        App.SlaLog.LogInformation(0, "Trace route to Bing (" + getdns1 + ")\n\n" + site1.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
+                                        App.SlaLog.LogInformation(0, "Trace route to Bing (" + site1Address + ")\n\n" + site1.Aggregate("", (current, hop) => current + ("~" + hop.IPaddress + "~" + hop.responseTime)));
                                     }
 
-                                    if (getdns2 != null)
+                                    if (site2Address != null)
                                     {
-                                        App.SlaLog.LogInformation(0, "Trace route to Apple (" + getdns2 + ")\n\n" + site2.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
+                                        App.SlaLog.LogInformation(0, "Trace route to Apple (" + site2Address + ")\n\n" + site2.Aggregate("", (current, hop) => current + ("~" + hop.IPaddress + "~" + hop.responseTime)));
                                     }
 
-                                    if (getdns3 != null)
+                                    if (site3Address != null)
                                     {
-                                        App.SlaLog.LogInformation(0, "Trace route to Twitter (" + getdns3 + ")\n\n" + site3.Aggregate("", (current, ispsi) => current + ("~" + ispsi.IPaddress + "~" + ispsi.responseTime)));
+                                        App.SlaLog.LogInformation(0, "Trace route to Twitter (" + site3Address + ")\n\n" + site3.Aggregate("", (current, hop) => current + ("~" + hop.IPaddress + "~" + hop.responseTime)));
                                     }
                                 }
                                 catch (Exception)
@@ -399,7 +398,7 @@ namespace NetworkManager
             site3.Clear();
             GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
         }
-        #endregion bw1
+        #endregion Trace worker
 
         #region Local Network
         private void bwLocal_DoWork(object sender, DoWorkEventArgs e)
@@ -428,10 +427,10 @@ namespace NetworkManager
             // keeps the last known address.
             if (App.Mydata.Failover != "1")
             {
-                string checkval = ExternalIp.RequestExternalIp();
-                if (!string.IsNullOrEmpty(checkval))
+                string externalIp = ExternalIp.RequestExternalIp();
+                if (!string.IsNullOrEmpty(externalIp))
                 {
-                    ExtIp = checkval;
+                    ExtIp = externalIp;
                 }
             }
         }
@@ -472,8 +471,8 @@ namespace NetworkManager
             if (!_bwLocal.IsBusy)
                 _bwLocal.RunWorkerAsync();
             
-            if (!_bw1.IsBusy)
-                _bw1.RunWorkerAsync();
+            if (!_bwTrace.IsBusy)
+                _bwTrace.RunWorkerAsync();
             
             if (!_bwFailover.IsBusy)
                 _bwFailover.RunWorkerAsync();
@@ -539,7 +538,7 @@ namespace NetworkManager
                     }
                     else
                     {
-                        if (hop.ToString() != ISPGateway.ToString())
+                        if (hop != ISPGateway)
                         {
                             ISPGateway = hop;
                             ISPChanged = true;
@@ -563,7 +562,7 @@ namespace NetworkManager
                     }
                     else
                     {
-                        if (hop.ToString() != LastCommonHop.ToString())
+                        if (hop != LastCommonHop)
                         {
                             LastCommonHop = hop;
                             ISPChanged = true;
@@ -632,12 +631,12 @@ namespace NetworkManager
         {
             try
             {
-                var getgw = Localhost.WhatsMyGateway(_ni);
-                if (getgw != null)
+                var gateway = Localhost.WhatsMyGateway(_ni);
+                if (gateway != null)
                 {
-                    Gtwstatus = Pinger.PingIp(getgw);
+                    Gtwstatus = Pinger.PingIp(gateway);
                     if (!Gtwstatus) Gtwstatus = Pinger.PingHost("1.1.1.1");
-                    Localgw = getgw.ToString();
+                    Localgw = gateway.ToString();
                     Capturedgwmac = Localhost.GetDefaultGatewayMac(_ni);
                 }
                 else

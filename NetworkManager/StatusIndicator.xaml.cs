@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Input;
 
-using NetworkManager;
 using Microsoft.Research.DynamicDataDisplay;
 using Microsoft.Research.DynamicDataDisplay.DataSources;
 using Microsoft.Research.DynamicDataDisplay.Charts;
@@ -41,7 +40,7 @@ namespace NetworkManager
         private readonly BrushConverter                 _brushconv = new BrushConverter();
         private readonly DispatcherTimer                _mytimer;
         readonly         SolidColorBrush                _redbrush = new SolidColorBrush(Colors.Red);
-        private readonly ViewportAxesRangeRestriction   _varrrestr = new ViewportAxesRangeRestriction();
+        private readonly ViewportAxesRangeRestriction   _yRangeRestriction = new ViewportAxesRangeRestriction();
         private readonly DisplayRange                   _yDisplayRange = new DisplayRange(0, 0);
 
         public StatusIndicator(HostViewModel hostviewmodel)
@@ -87,7 +86,7 @@ namespace NetworkManager
                 var highLightDown = new VerticalRange
                 {
                     Value1 = dateAxis.ConvertToDouble(DateTime.Now), 
-                    Value2 = dateAxis.ConvertToDouble(DateTime.Now.AddSeconds(new TimeSpan(0, 0, 0, _hvm.Interval).TotalSeconds)),
+                    Value2 = dateAxis.ConvertToDouble(DateTime.Now.AddSeconds(_hvm.Interval)),
                     Fill = _redbrush,
                     Stroke = _redbrush,
                     Opacity = 1.0
@@ -101,7 +100,7 @@ namespace NetworkManager
                 plotter.LegendVisible = false;
             }
 
-            if ((int)_hvm.Average == 0)
+            if (_hvm.Average == 0)
                 lbl_AveragePerf.Text = App.Languages.CurrentLanguage["NOTCALCULATED"];
             else
                 lbl_AveragePerf.Text = _hvm.Average + " ms";
@@ -114,12 +113,12 @@ namespace NetworkManager
                     double newMax = maxY.Value + 50;
                     _yDisplayRange.Start = -8;
                     _yDisplayRange.End = newMax;
-                    _varrrestr.YRange = _yDisplayRange;
+                    _yRangeRestriction.YRange = _yDisplayRange;
                     plotter.Viewport.Restrictions.Clear();
-                    plotter.Viewport.Restrictions.Add(_varrrestr);  
+                    plotter.Viewport.Restrictions.Add(_yRangeRestriction);  
                 }
             }
-            catch (Exception x)
+            catch (Exception)
             {
             }
 
@@ -223,8 +222,7 @@ namespace NetworkManager
 
             if (_hvm.DownCount > 0)
             {
-                               App.SlaLog.LogError(1, this.Description + " - Number of Times Down: " + _hvm.DownCount + " , Total Time Down: " + string.Format("{0:hh\\:mm\\:ss}", _hvm.TotalTimeDown));
-               
+                App.SlaLog.LogError(1, this.Description + " - Number of Times Down: " + _hvm.DownCount + " , Total Time Down: " + string.Format("{0:hh\\:mm\\:ss}", _hvm.TotalTimeDown));
             }
         }
 
@@ -255,7 +253,7 @@ namespace NetworkManager
             this.lbl_Test.Text = _hvm.UseHttp ? "www (HTTP)" : "ping (ICMP)";
             this.lbl_Interval.Text = _hvm.Interval + " " + App.Languages.CurrentLanguage["SECONDS"];
 
-            if ((int)_hvm.Average == 0)
+            if (_hvm.Average == 0)
                 this.lbl_AveragePerf.Text = App.Languages.CurrentLanguage["NOTCALCULATED"];
 
             if (!string.IsNullOrEmpty(_hvm.HostIp))
@@ -264,7 +262,7 @@ namespace NetworkManager
                 lblHostIP.Text = "(" + _hvm.Host + ")";
 
             this.lbl_AverageWindow.Text         = _hvm.SlidingWindow + " " + App.Languages.CurrentLanguage["MINUTES"];
-            this.lbl_Desctiption.Text           = Description;
+            this.lbl_Description.Text           = Description;
         }
 
         private void UserControl_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
@@ -281,7 +279,7 @@ namespace NetworkManager
                 PingWindow p = new PingWindow(_hvm.Host, this.Description);
                 p.Show();
             }
-            catch (Exception x)
+            catch (Exception)
             {
             }
         }

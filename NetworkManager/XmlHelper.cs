@@ -147,12 +147,12 @@ namespace NetworkManager
             TryGetAttributeValue(element, "FailoverGWIP", out failovergwip);
             string failoverappenabled;
             TryGetAttributeValue(element, "FailoverAppEnabled", out failoverappenabled);
-            string failoverappath;
-            TryGetAttributeValue(element, "FailoverAppPath", out failoverappath);
+            string failoverapppath;
+            TryGetAttributeValue(element, "FailoverAppPath", out failoverapppath);
             string failbackappenabled;
             TryGetAttributeValue(element, "FailbackAppEnabled", out failbackappenabled);
-            string failbackappath;
-            TryGetAttributeValue(element, "FailbackAppPath", out failbackappath);
+            string failbackapppath;
+            TryGetAttributeValue(element, "FailbackAppPath", out failbackapppath);
 
             string ispgatewayhop;
             TryGetAttributeValue(element, "ISPGatewayHop", out ispgatewayhop);
@@ -171,7 +171,7 @@ namespace NetworkManager
                       alerts, showsla, pincode,
                       primarytype, failover, failovertype,
                       failoverip, failovergwip, failoverappenabled,
-                      failbackappenabled, failoverappath, failbackappath,
+                      failbackappenabled, failoverapppath, failbackapppath,
                       toastsuspend, ispgatewayhop,
                       windowheight, windowwidth
                       );
