@@ -184,7 +184,7 @@ namespace NetworkManager
 
         /// <summary>
         /// How often the host went down, how long it was down and the share of checks up, in percent, over the
-        /// checks made since since.
+        /// checks made since the given time.
         /// </summary>
         private (int, TimeSpan, double) Figures(DateTime since)
         {
