@@ -82,11 +82,7 @@ namespace NetworkManager
                              Opacity = 1
                          };
 
-                // Highlights that ended before the oldest point the chart keeps are dropped.
-                var oldest = dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue);
-                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < oldest).ToList())
-                    plotter.Children.Remove(old);
-                plotter.Children.Add(highLightDown);
+                StatusIndicator.AddDownHighlight(plotter, dateAxis, _hvm.Rtpc, highLightDown);
                 plotter.LegendVisible = false;
             }
 

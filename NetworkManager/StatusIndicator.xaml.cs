@@ -91,11 +91,7 @@ namespace NetworkManager
                     Stroke = _redbrush,
                     Opacity = 1.0
                 };
-                // Highlights that ended before the oldest point the chart keeps are dropped.
-                var oldest = dateAxis.ConvertToDouble(_hvm.Rtpc.FirstOrDefault()?.Date ?? DateTime.MinValue);
-                foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < oldest).ToList())
-                    plotter.Children.Remove(old);
-                plotter.Children.Add(highLightDown);
+                AddDownHighlight(plotter, dateAxis, _hvm.Rtpc, highLightDown);
 
                 plotter.LegendVisible = false;
             }
@@ -163,6 +159,18 @@ namespace NetworkManager
                 eliStatus.Stroke = (Brush)_brushconv.ConvertFrom("#FFBE2F38");
                 border.Background = (Brush)_brushconv.ConvertFrom("#FFA3222B");
             }
+        }
+
+        /// <summary>
+        /// Adds a down highlight to a host's chart, first dropping the highlights that ended before the oldest
+        /// point the chart keeps.
+        /// </summary>
+        internal static void AddDownHighlight(ChartPlotter plotter, HorizontalDateTimeAxis dateAxis, ResponseTimePointCollection points, VerticalRange highlight)
+        {
+            var oldest = dateAxis.ConvertToDouble(points.FirstOrDefault()?.Date ?? DateTime.MinValue);
+            foreach (var old in plotter.Children.OfType<VerticalRange>().Where(r => r.Value2 < oldest).ToList())
+                plotter.Children.Remove(old);
+            plotter.Children.Add(highlight);
         }
         #endregion
 
