@@ -142,9 +142,10 @@ namespace NetworkManager
             {
                 if (e.Result != null)
                 {
-                    DisplayPingTime(Convert.ToInt32(e.Result));
-                    _slaperformance.Enqueue(Convert.ToInt32(e.Result));
-                    _rtCollection.Add(new ResponseTimePoint(Convert.ToInt32(e.Result), DateTime.Now));
+                    var time = Convert.ToInt32(e.Result);
+                    DisplayPingTime(time);
+                    _slaperformance.Enqueue(time);
+                    _rtCollection.Add(new ResponseTimePoint(time, DateTime.Now));
                 }
                 else
                 {

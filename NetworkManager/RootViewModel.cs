@@ -16,7 +16,6 @@ using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Text;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Garralor.Network;
@@ -276,9 +275,9 @@ namespace NetworkManager
         {
             try
             {               
-                site1.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.bing.com", _tracePayload)).Result);
-                site2.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.apple.com", _tracePayload)).Result);
-                site3.AddRange(Task.Run(() => TraceRoute.GetTraceRouteAsync("www.twitter.com", _tracePayload)).Result);
+                site1.AddRange(TraceRoute.GetTraceRouteAsync("www.bing.com", _tracePayload).Result);
+                site2.AddRange(TraceRoute.GetTraceRouteAsync("www.apple.com", _tracePayload).Result);
+                site3.AddRange(TraceRoute.GetTraceRouteAsync("www.twitter.com", _tracePayload).Result);
             }
             catch (Exception)
             {
@@ -508,20 +507,12 @@ namespace NetworkManager
         private void GetISPFLHops()
         {
             // The local worker's completion may clear IspHops meanwhile, so this run keeps its own
-            // reference. With fewer than two shared hops, ISPChanged is reset while ISPGateway and
-            // LastCommonHop keep their old values.
-            var ispHops = IspHops;
-            if (ispHops == null)
-            {
-                ISPChanged = false;
-                return;
-            }
-            if (ispHops.Count <= 1)
-            {
-                ISPChanged = false;
-                return;
-            }
+            // reference. ISPChanged is reset first; with fewer than two shared hops it stays so, while
+            // ISPGateway and LastCommonHop keep their old values.
             ISPChanged = false;
+            var ispHops = IspHops;
+            if (ispHops == null || ispHops.Count <= 1)
+                return;
             // The counter starts at 2, so the first shared hop is position 2 when compared with
             // IspGatewayHop; e.g. IspGatewayHop 3 selects the second shared hop.
             var i = 2;
@@ -542,10 +533,6 @@ namespace NetworkManager
                         {
                             ISPGateway = hop;
                             ISPChanged = true;
-                        }
-                        else
-                        {
-                            ISPChanged = false;
                         }
                     }
                 }
